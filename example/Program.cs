@@ -1,5 +1,4 @@
 using System;
-using APConsole;
 using Microsoft.Win32;
 
 namespace APConsole.Example

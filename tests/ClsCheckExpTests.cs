@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using APConsole;
 using Microsoft.Win32;
 using Xunit;
 
