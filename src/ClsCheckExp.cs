@@ -12,33 +12,33 @@ namespace APConsole
 		/// </summary>
 		public static bool IsDateBiggerDDMMYYYY(string strNow, string strCompare)
 		{
-			int[] array = new int[3];
-			int[] array2 = new int[3];
-			string[] array3 = strNow.Split(new char[]{'/'});
-			string[] array4 = strCompare.Split(new char[]{'/'});
-			array[0] = Convert.ToInt32(array3[0]);
-			array[1] = Convert.ToInt32(array3[1]);
-			array[2] = Convert.ToInt32(array3[2]);
-			array2[0] = Convert.ToInt32(array4[0]);
-			array2[1] = Convert.ToInt32(array4[1]);
-			array2[2] = Convert.ToInt32(array4[2]);
-			if (array[2] > array2[2])
+			int[] now = new int[3];
+			int[] compare = new int[3];
+			string[] nowParts = strNow.Split(new char[]{'/'});
+			string[] compareParts = strCompare.Split(new char[]{'/'});
+			now[0] = Convert.ToInt32(nowParts[0]);
+			now[1] = Convert.ToInt32(nowParts[1]);
+			now[2] = Convert.ToInt32(nowParts[2]);
+			compare[0] = Convert.ToInt32(compareParts[0]);
+			compare[1] = Convert.ToInt32(compareParts[1]);
+			compare[2] = Convert.ToInt32(compareParts[2]);
+			if (now[2] > compare[2])
 			{
 				return true;
 			}
-			if (array[2] < array2[2])
+			if (now[2] < compare[2])
 			{
 				return false;
 			}
-			if (array[1] > array2[1])
+			if (now[1] > compare[1])
 			{
 				return true;
 			}
-			if (array[1] < array2[1])
+			if (now[1] < compare[1])
 			{
 				return false;
 			}
-			return array[0] > array2[0];
+			return now[0] > compare[0];
 		}
 
 		public uint SetTrialDays
