@@ -187,22 +187,21 @@ namespace APConsole
 			int num = 0;
 			// Uses > rather than >=, so the last day of a year stays in that year instead of
 			// rolling over to day 0.
-			while (IntDate > (((int)((num % 4 == 0) ? 366u : 365u)))) 
+			while (IntDate > ((num % 4 == 0) ? 366 : 365))
 			{
-				IntDate -= (((int)((num % 4 == 0) ? 366u : 365u)));
+				IntDate -= ((num % 4 == 0) ? 366 : 365);
 				num++;
 			}
 			int[] array = new int[]{31, 0, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31};
 			array[1] = ((num % 4 == 0) ? 29 : 28);
-			int[] array2 = array;
 			int j;
 			for (j = 0; j < 12; j++)
 			{
-				if (IntDate <= array2[j])
+				if (IntDate <= array[j])
 				{
 					break;
 				}
-				IntDate -= array2[j];
+				IntDate -= array[j];
 			}
 			j++;
 			return this.GetAdditionalCharInFront(IntDate.ToString(), 2) + "/" + this.GetAdditionalCharInFront(j.ToString(), 2) + "/" + num;
