@@ -184,27 +184,27 @@ namespace APConsole
 		/// </summary>
 		private string GetDateByNumber(int IntDate)
 		{
-			int num = 0;
+			int year = 0;
 			// Uses > rather than >=, so the last day of a year stays in that year instead of
 			// rolling over to day 0.
-			while (IntDate > ((num % 4 == 0) ? 366 : 365))
+			while (IntDate > ((year % 4 == 0) ? 366 : 365))
 			{
-				IntDate -= ((num % 4 == 0) ? 366 : 365);
-				num++;
+				IntDate -= ((year % 4 == 0) ? 366 : 365);
+				year++;
 			}
-			int[] array = new int[]{31, 0, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31};
-			array[1] = ((num % 4 == 0) ? 29 : 28);
-			int j;
-			for (j = 0; j < 12; j++)
+			int[] daysInMonth = new int[]{31, 0, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31};
+			daysInMonth[1] = ((year % 4 == 0) ? 29 : 28);
+			int month;
+			for (month = 0; month < 12; month++)
 			{
-				if (IntDate <= array[j])
+				if (IntDate <= daysInMonth[month])
 				{
 					break;
 				}
-				IntDate -= array[j];
+				IntDate -= daysInMonth[month];
 			}
-			j++;
-			return this.GetAdditionalCharInFront(IntDate.ToString(), 2) + "/" + this.GetAdditionalCharInFront(j.ToString(), 2) + "/" + num;
+			month++;
+			return this.GetAdditionalCharInFront(IntDate.ToString(), 2) + "/" + this.GetAdditionalCharInFront(month.ToString(), 2) + "/" + year;
 		}
 
 		/// <summary>
